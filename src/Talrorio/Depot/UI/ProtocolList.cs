@@ -258,7 +258,7 @@ namespace Talrorio.Depot.UI
 
         private void RangeSelection_DeleteOptionChosen(DeleteAction deleteAction, DateTime chosenDate)
         {
-            if (deleteAction == DeleteAction.DeleteAll)
+            if (deleteAction == DeleteAction.EntirePeriod)
             {
                 GlobalProtocolSerializer.ClearGlobalProtocol();
                 // This entry is added after clearing, so the log is never left empty after a full
