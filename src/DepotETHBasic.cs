@@ -52,7 +52,7 @@ namespace Talrorio.Depot.App
             DnsEndPoint dep = new DnsEndPoint(dnsName, 10001);
             try
             {
-                s.Connect(dep);
+                s.Connect(dep.Host, dep.Port);
                 Console.WriteLine($"Es wurde eine Verbindung zum Automaten aufgebaut");
                 return true;
             }
@@ -87,9 +87,7 @@ namespace Talrorio.Depot.App
                 string asText = Encoding.Default.GetString(command);
                 string response = "";
                 s.Send(command);
-                // No Receive call precedes this line, so the text decoded here is what the buffer
-                // already held (zeros after ClearReceiveBuffer), not the reply to the command just
-                // sent.
+                s.Receive(recieveArray);
                 response += Encoding.ASCII.GetString(recieveArray);
                 response = ExtractContentFromResponse(response);
                 Commands.Responses.RevertToFactorySettingsCommandResponse revertToFactorySettingsCommandResponse = new Commands.Responses.RevertToFactorySettingsCommandResponse(response);

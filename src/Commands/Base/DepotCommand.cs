@@ -232,9 +232,9 @@ namespace Talrorio.Depot.App.Commands.Base
 
             // Berechnung des Summenchecks
             result[i++] = CalculateChecksum(GetSubSet(result, 1, i - 2));
-            // Checksum covers everything after STX up to the last serial key byte: GetSubSet from
-            // index 1 with i - 2 bytes excludes STX and the last key byte. The serial link ends CR
-            // then LF; XPort ends LF then CR.
+            // Checksum covers everything after STX up to the last serial key byte: i is already
+            // incremented when GetSubSet runs, so index 1 with i - 2 bytes ends at the last key
+            // byte. The serial link ends CR then LF; XPort ends LF then CR.
             if (!APP_CONFIG.UseXPORT) result[i++] = CR;
 
             result[i++] = LF;
