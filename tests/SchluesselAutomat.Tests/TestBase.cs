@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Configuration;
 using System.Globalization;
 using System.IO;
@@ -99,25 +98,28 @@ namespace Talrorio.Depot.Tests
         }
 
         /// <summary>
-        /// A reply frame as the cabinet sends it: each line with a checksum byte and the line end.
+        /// A reply frame as the program hands it to a response class: each line with its checksum
+        /// byte (decoded by Encoding.ASCII as "?") and the line end.
         /// </summary>
         protected static string Reply(char command, bool xport, params string[] lines)
         {
             string lineEnd = xport ? "\n\r" : "\r\n";
-            return "\x02$" + command + string.Concat(lines.Select(l => l + "\u00A5" + lineEnd)) + "\x03";
+            return "\x02$" + command + string.Concat(lines.Select(l => l + "?" + lineEnd)) + "\x03";
         }
 
         /// <summary>
-        /// Sets an appSetting for this test run; disposing restores it.
+        /// Sets an appSetting for this test run; disposing restores it. Mono keeps the loaded
+        /// configuration in ConfigurationManager's configSystem and builds AppSettings from it on
+        /// every read.
         /// </summary>
         protected static IDisposable AppSetting(string key, string value)
         {
-            NameValueCollection settings = ConfigurationManager.AppSettings;
-            PropertyInfo readOnly = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
-            string old = settings[key];
-            readOnly.SetValue(settings, false);
-            settings[key] = value;
-            return new Restore(() => settings[key] = old);
+            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            var config = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(system);
+            KeyValueConfigurationElement setting = config.AppSettings.Settings[key];
+            string old = setting.Value;
+            setting.Value = value;
+            return new Restore(() => setting.Value = old);
         }
 
         private sealed class Restore : IDisposable
