@@ -212,6 +212,8 @@ namespace Talrorio.Depot.Tests
             finally
             {
                 File.Delete(template);
+                if (!Directory.EnumerateFileSystemEntries(Path.GetDirectoryName(template)).Any())
+                    Directory.Delete(Path.GetDirectoryName(template));
             }
         }
 
