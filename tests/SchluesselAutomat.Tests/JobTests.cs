@@ -19,6 +19,14 @@ namespace Talrorio.Depot.Tests
     /// </summary>
     public class JobTests : TestBase
     {
+        /// <summary>
+        /// One shown protocol row as ProtocolList hands it to the export.
+        /// </summary>
+        private static readonly List<KeyValuePair<ProtocolEntry, string>> entries = new List<KeyValuePair<ProtocolEntry, string>>
+        {
+            new KeyValuePair<ProtocolEntry, string>(new ProtocolEntry(new DateTime(2026, 12, 14, 10, 5, 0), "Code gesetzt"), "localhost")
+        };
+
         [Test]
         public void Start_ListsCabinetsAndSwitchingShowsTheOtherProtocolAndCloses()
         {
@@ -179,10 +187,6 @@ namespace Talrorio.Depot.Tests
         public void ExportProtokoll_Csv_WritesHeaderAndRows()
         {
             string file = Path.Combine(TestEnvironment.AppData, "protokoll.csv");
-            var entries = new List<KeyValuePair<ProtocolEntry, string>>
-            {
-                new KeyValuePair<ProtocolEntry, string>(new ProtocolEntry(new DateTime(2026, 12, 14, 10, 5, 0), "Code gesetzt"), "localhost")
-            };
 
             new CApp().ExportProtokoll(file, EExportTyp.CSV, entries);
 
@@ -193,10 +197,6 @@ namespace Talrorio.Depot.Tests
         public void ProtokollExport_PdfWritesTheRows_DesignCreatesTheTemplate()
         {
             string file = Path.Combine(TestEnvironment.AppData, "protokoll.pdf");
-            var entries = new List<KeyValuePair<ProtocolEntry, string>>
-            {
-                new KeyValuePair<ProtocolEntry, string>(new ProtocolEntry(new DateTime(2026, 12, 14, 10, 5, 0), "Code gesetzt"), "localhost")
-            };
             var reportManager = new CApp().ReportManager;
 
             reportManager.ProtokollExport(EExportTyp.PDF, file, entries);
