@@ -33,9 +33,10 @@ namespace Talrorio.Depot.UI
             InitializeComponent();
 
             deviceList.Clear();
-            for (int i = 0; ConfigurationManager.AppSettings["DnsHostname" + i] != null; i++)
+            string dnsName;
+            for (int i = 0; (dnsName = ConfigurationManager.AppSettings["DnsHostname" + i]) != null; i++)
             {
-                deviceList.Add(ConfigurationManager.AppSettings["DnsHostname" + i]);
+                deviceList.Add(dnsName);
             }
             _cbDevices.Items.AddRange(deviceList.ToArray());
             _deviceControl.ProtocolRead += ShowProtocol;
