@@ -243,16 +243,17 @@ namespace Talrorio.Depot.Tests
         [Test]
         public void Settings_FilterPeriodPersists()
         {
-            var start = new DateTime(2026, 1, 2);
-            var end = new DateTime(2026, 3, 4);
-            App.Settings.FilterStart = start;
-            App.Settings.FilterEnd = end;
+            // The settings provider reads the entry program's .config: both runs start with the program's own.
+            string dir = Path.Combine(TestEnvironment.AppData, "SettingsRun");
+            Directory.CreateDirectory(dir);
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            File.Copy(Path.Combine(bin, "SchluesselAutomat.exe"), Path.Combine(dir, "SchluesselAutomat.exe"));
+            File.Copy(typeof(SettingsRun).Assembly.Location, Path.Combine(dir, "SettingsRun.exe"));
+            File.Copy(Path.Combine(bin, "SchluesselAutomat.exe.config"), Path.Combine(dir, "SettingsRun.exe.config"));
 
-            App.Settings.Save();
+            SettingsRun.Start(dir, "2026-01-02 2026-03-04");
 
-            var fresh = new Properties.Settings();
-            Assert.AreEqual(start, fresh.FilterStart);
-            Assert.AreEqual(end, fresh.FilterEnd);
+            Assert.AreEqual("2026-01-02 2026-03-04", SettingsRun.Start(dir, ""));
         }
     }
 }

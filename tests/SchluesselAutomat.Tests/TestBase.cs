@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -180,6 +181,45 @@ namespace Talrorio.Depot.Tests
                 }
             };
             timer.Start();
+        }
+    }
+
+    /// <summary>
+    /// A start of the program for the settings test: with a filter period as arguments it sets and
+    /// saves it; it prints the filter period it reads.
+    /// </summary>
+    public static class SettingsRun
+    {
+        public static void Main(string[] args)
+        {
+            if (args.Length == 2)
+            {
+                App.Settings.FilterStart = DateTime.Parse(args[0], CultureInfo.InvariantCulture);
+                App.Settings.FilterEnd = DateTime.Parse(args[1], CultureInfo.InvariantCulture);
+                App.Settings.Save();
+            }
+            Console.Write(App.Settings.FilterStart.ToString("yyyy-MM-dd") + " " + App.Settings.FilterEnd.ToString("yyyy-MM-dd"));
+        }
+
+        /// <summary>
+        /// Runs SettingsRun.exe in dir as a process of its own, its user settings kept in dir, and
+        /// returns what it printed.
+        /// </summary>
+        public static string Start(string dir, string arguments)
+        {
+            var info = new ProcessStartInfo(Path.Combine(dir, "SettingsRun.exe"), arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            info.EnvironmentVariables["XDG_DATA_HOME"] = dir;
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = dir;
+            using (var process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
     }
 }
