@@ -45,9 +45,11 @@ namespace Talrorio.Depot.App
 
         public bool CreateConWithDevice(string dnsName)
         {
-            // A new socket replaces the old one without closing it, so StopConWithDevice should be
-            // called before reconnecting.
+            // A socket left from an earlier or failed connect is closed before the new one replaces
+            // it. Replies are awaited at most 10 seconds.
+            s?.Close();
             s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            s.ReceiveTimeout = 10000;
             // The cabinet is always reached on TCP port 10001.
             DnsEndPoint dep = new DnsEndPoint(dnsName, 10001);
             try
@@ -191,7 +193,7 @@ namespace Talrorio.Depot.App
 
             Commands.SetDateTimeCommand setDateTime = new Commands.SetDateTimeCommand();
             setDateTime.DateToSet = DateTime.Now;
-            if (!s.Connected)
+            if (s == null || !s.Connected)
             {
                 return false;
             }
@@ -288,6 +290,7 @@ namespace Talrorio.Depot.App
                 AddOrUpdateAppSettings(serialKey,newSerialNumber);
                 //send new serial Number
                 Commands.SetReadSerialNumberCommand setReadSerialNumberCommand = new Commands.SetReadSerialNumberCommand();
+                setReadSerialNumberCommand.SerialNumberToSet = newSerialNumber;
                 byte[] command = setReadSerialNumberCommand.BuiltCommand();
                 string asText = Encoding.Default.GetString(command);
                 string response = "";
@@ -310,8 +313,8 @@ namespace Talrorio.Depot.App
         public void ClearReceiveBuffer()
         {
             // Only reads once, at most 65536 bytes; if more is pending, the rest stays in the
-            // socket.
-            if (s.Available != 0)
+            // socket. Without an open connection there is nothing to read.
+            if (s != null && s.Connected && s.Available != 0)
             {
                 s.Receive(recieveArray);
                 Array.Clear(recieveArray, 0, recieveArray.Length);
@@ -323,10 +326,13 @@ namespace Talrorio.Depot.App
             List<byte> data = new List<byte>();
             if (waitForResponse)
             {
-                // Waits without a timeout, so a cabinet that never answers blocks the calling
-                // thread.
+                // Waits at most the socket's receive timeout; a cabinet that does not answer ends in
+                // a SocketException, which the callers report.
+                int waited = 0;
                 while (s.Available == 0)
                 {
+                    if ((waited += 20) > s.ReceiveTimeout)
+                        throw new SocketException((int)SocketError.TimedOut);
                     System.Threading.Thread.Sleep(20);
                 }
             }
@@ -356,10 +362,9 @@ namespace Talrorio.Depot.App
                 Commands.QueryProtocolCommand queryProtocolCommand = new Commands.QueryProtocolCommand();
                 byte[] command = queryProtocolCommand.BuiltCommand();
                 s.Send(command);
-                // The shared receive buffer is replaced with the exact-size reply, so later
-                // fixed-size Receive calls read into this smaller array.
-                recieveArray = ReceiveAll(true);
-                Commands.Responses.QueryProtocolCommandResponse queryProtocolResponse = new Commands.Responses.QueryProtocolCommandResponse(Encoding.ASCII.GetString(recieveArray));
+                // The reply goes into an array of its own; the shared receive buffer keeps its size.
+                byte[] reply = ReceiveAll(true);
+                Commands.Responses.QueryProtocolCommandResponse queryProtocolResponse = new Commands.Responses.QueryProtocolCommandResponse(Encoding.ASCII.GetString(reply));
                 Console.WriteLine("Count protocol: " + queryProtocolResponse.ProtoclEntries.Count);
                 return Serialization.GlobalProtocolSerializer.MergeWithProtocolEntries(queryProtocolResponse.ProtoclEntries);
             }
@@ -373,7 +378,7 @@ namespace Talrorio.Depot.App
         public PinCodeStorage QueryPincodes()
         {
             ClearReceiveBuffer();
-            if (!s.Connected)
+            if (s == null || !s.Connected)
             {
                 return new PinCodeStorage(new List<PinCode>());
             }
@@ -383,8 +388,8 @@ namespace Talrorio.Depot.App
             try
             {
                 s.Send(command);
-                recieveArray = ReceiveAll(true);
-                response = Encoding.ASCII.GetString(recieveArray);
+                byte[] reply = ReceiveAll(true);
+                response = Encoding.ASCII.GetString(reply);
             }
             catch (SocketException e)
             {
@@ -415,7 +420,7 @@ namespace Talrorio.Depot.App
         public bool SetCode(string boxNr, string pinCode)
         {
             ClearReceiveBuffer();
-            if (!s.Connected)
+            if (s == null || !s.Connected)
             {
                 return false;
             }
@@ -428,8 +433,8 @@ namespace Talrorio.Depot.App
                 string asText = Encoding.Default.GetString(command);
                 string response = "";
                 s.Send(command);
-                recieveArray = ReceiveAll(true);
-                response += Encoding.ASCII.GetString(recieveArray);
+                byte[] reply = ReceiveAll(true);
+                response += Encoding.ASCII.GetString(reply);
                 response = ExtractContentFromResponse(response);
                 Commands.Responses.SetCodeCommandResponse setPinResponse = new Commands.Responses.SetCodeCommandResponse(response);
                 return true;

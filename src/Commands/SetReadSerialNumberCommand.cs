@@ -25,9 +25,9 @@ namespace Talrorio.Depot.App.Commands
         public SetReadSerialNumberCommand()
             : base(DepotCommands.SetReadSerialNumber)
         {
-            // Only sent when not blank, so this constructor value goes out unless the caller
-            // clears it.
-            SerialNumberToSet = "1234567";  
+            // Only sent when not blank, so the command just reads the serial number unless the
+            // caller sets one.
+            SerialNumberToSet = "";  
         }
         #endregion
         #region implementation

@@ -53,9 +53,9 @@ namespace Talrorio.Depot.App.Commands
             : base(DepotCommands.SetReadState)
         {
             CodeDigitAmount = "";
-            // The constructor preset means a door time is always sent unless a caller assigns a
-            // different valid value; an invalid assignment cannot remove it.
-            DoorTime = "3";
+            // No door time preset either, so a new command only reads the state unless a caller
+            // assigns a valid value.
+            _doorTime = "";
         }
         #endregion
         #region implementation

@@ -82,6 +82,10 @@ namespace Talrorio.Depot.Tests
 
             CollectionAssert.AreEqual(new[] { "02:0815", "01:1234" }, pins.Select(p => p.BoxNr + ":" + p.PIN));
             Assert.AreEqual("Schlüsselautomat wurde ausgelesen", GlobalProtocolSerializer.GlobalProtocolEntries.Last().Event);
+
+            // a cabinet that drops the connection ends the wait instead of hanging
+            Cabinet.Stop();
+            CollectionAssert.IsEmpty(DepotETHBasic.Instance.QueryPincodes().PinCodes);
         }
 
         [Test]
@@ -111,11 +115,14 @@ namespace Talrorio.Depot.Tests
             using (var form = ShowMainWindow())
             {
                 Click(form, "_btnConnect");
+                Click(form, "_btnReadProtocol");
                 Click(form, "_btnSetDateTime");
                 Assert.IsFalse(SingleDeviceInformationControl.setDateTimeFlag);
                 Click(form, "_btnReadProtocol");
 
                 CollectionAssert.Contains(ShownEvents(form), "Datum und Uhrzeit gesetzt");
+                Click(form, "_btnDisconnect");
+                Assert.IsFalse(DepotETHBasic.Instance.SetDateTime());
             }
         }
 
@@ -146,6 +153,8 @@ namespace Talrorio.Depot.Tests
 
                 StringAssert.IsMatch("^[1-9][0-9]{3}$", serialNumber);
                 Assert.AreEqual(serialNumber, StoredAppSetting("serialKey0"));
+                DepotETHBasic.Instance.StopConWithDevice();
+                Assert.AreEqual(serialNumber, ((SetReadSerialNumberCommandResponse)Send(new SetReadSerialNumberCommand())).SerialNumber);
             }
             finally
             {
@@ -227,6 +236,7 @@ namespace Talrorio.Depot.Tests
             Assert.AreEqual(5, state.DoorTime);
             Assert.AreEqual("1.0", state.HardwareVersion);
             Assert.AreEqual("2.1", state.SoftwareVersion);
+            Assert.AreEqual(5, ((SetReadStateCommandResponse)Send(new SetReadStateCommand())).DoorTime);
 
             Send(new SetCodeCommand { BoxNr = "4", CodeToSet = "1234" });
             var deleted = (DeleteCodeCommandResponse)Send(new DeleteCodeCommand { BoxNr = "1234" });

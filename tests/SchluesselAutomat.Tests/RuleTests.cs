@@ -105,14 +105,14 @@ namespace Talrorio.Depot.Tests
         }
 
         [Test]
-        public void ProtocolReply_AddsPairsSkipsKnownTimestampsBadDatesAndTheFrameEnd()
+        public void ProtocolReply_AddsPairsSkipsKnownEntriesBadDatesAndTheFrameEnd()
         {
             GlobalProtocolSerializer.AddProtocolEntry("bekannt", new DateTime(2026, 12, 1, 10, 0, 0));
 
             new QueryProtocolCommandResponse(Reply('7', true,
-                "01.12.2026 10:00:00", "A", "kaputt", "C", "01.12.2026 11:00:00", "B"));
+                "01.12.2026 10:00:00", "bekannt", "01.12.2026 10:00:00", "A", "kaputt", "C", "01.12.2026 11:00:00", "B"));
 
-            CollectionAssert.AreEqual(new[] { "bekannt", "B" }, GlobalProtocolSerializer.GlobalProtocolEntries.Select(e => e.Event));
+            CollectionAssert.AreEqual(new[] { "bekannt", "A", "B" }, GlobalProtocolSerializer.GlobalProtocolEntries.Select(e => e.Event));
         }
 
         [Test]

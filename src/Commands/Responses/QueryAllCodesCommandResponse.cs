@@ -82,10 +82,10 @@ namespace Talrorio.Depot.App.Commands.Responses
                         {
                             Console.WriteLine(sanitizedPin.Length);
                              boxNrString = sanitizedPin.Substring(0, 2);
-                             // If the first two characters are not a number, TryParse sets boxNr
-                             // to 0, which still passes the boxNr <= 10 check below.
+                             // If the first two characters are not a number, boxNr stays 11 and
+                             // the line fails the boxNr <= 10 check below.
                              int boxNr = 11;
-                            Int32.TryParse(boxNrString, out boxNr);
+                            if (!Int32.TryParse(boxNrString, out boxNr)) boxNr = 11;
                             Console.WriteLine("boxNr: " + boxNr.ToString());
                             // Skips the two-digit box number and ":" and then as many of the six
                             // code positions as are unused; with CodeDigitSize 4, 2 + 1 + 6 - 4 =

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Talrorio.Depot.App.Commands.Responses.Base;
 using Talrorio.Depot.BO;
 
@@ -53,10 +54,10 @@ namespace Talrorio.Depot.App.Commands.Responses
                     DateTime tmp = DateTime.MinValue;
                     // A failed parse leaves tmp at DateTime.MinValue, which the success check
                     // relies on.
-                    if (parts.Length >= 1 && DateTime.TryParse(parts[0], out tmp))
+                    if (parts.Length >= 1 && DateTime.TryParse(parts[0], new CultureInfo("de-DE"), DateTimeStyles.None, out tmp))
                         LastSet = tmp;
                     DateTime tmpActualTime;
-                    if (parts.Length >= 2 && DateTime.TryParse(parts[1], out tmpActualTime))
+                    if (parts.Length >= 2 && DateTime.TryParse(parts[1], new CultureInfo("de-DE"), DateTimeStyles.None, out tmpActualTime))
                         ActualTime = tmpActualTime;
 
                     // wir sind nur erfolgreich wenn beide parse-Operationen erfolgreich waren

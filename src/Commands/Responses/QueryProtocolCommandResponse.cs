@@ -64,7 +64,7 @@ namespace Talrorio.Depot.App.Commands.Responses
                         var part1 = parts[i].Replace("?", "").Replace("\r", "").Replace("\x02", "").Replace("\x03", "").Replace("$7", "").Replace("\0", "");
                         if (part1.Contains("$"))
                             part1 = part1.Replace("$", "");
-                        var part2 = parts[i + 1].Replace("?", "").Replace("\r", "").Replace("$7", "").Replace("\0", "");
+                        var part2 = parts[i + 1].Replace("?", "").Replace("\r", "").Replace("\x03", "").Replace("$7", "").Replace("\0", "");
                         if (part2.Contains("$"))
                             part2 = part2.Replace("$", "");
                         try
@@ -79,10 +79,9 @@ namespace Talrorio.Depot.App.Commands.Responses
                             bool timeAlreadyExist = false;
                             for (int j = 0; j < globalProtocolEntries.Length; j++)
                             {
-                                // Timestamps are compared as formatted strings, so an event with a
-                                // timestamp already present is not added again even if its text
-                                // differs.
-                                if (globalProtocolEntries[j].EventDate.ToString() == time.ToString())
+                                // Timestamps are compared as formatted strings; an event already
+                                // present with the same timestamp and text is not added again.
+                                if (globalProtocolEntries[j].EventDate.ToString() == time.ToString() && globalProtocolEntries[j].Event == newEntry.Event)
                                 {
                                      timeAlreadyExist = true;
                                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Talrorio.Depot.App.Commands.Responses.Base;
 
 namespace Talrorio.Depot.App.Commands.Responses
@@ -29,8 +30,8 @@ namespace Talrorio.Depot.App.Commands.Responses
             DateSet = false;
             DateTime tmp;
             // Device sends date and time separated by a comma, which is turned into a space before
-            // parsing with the current culture.
-            if (!String.IsNullOrEmpty(this.SanitizedResponse) && DateTime.TryParse(this.SanitizedResponse.Replace(",", " "), out tmp))
+            // parsing in the device's day.month.year order (de-DE).
+            if (!String.IsNullOrEmpty(this.SanitizedResponse) && DateTime.TryParse(this.SanitizedResponse.Replace(",", " "), new CultureInfo("de-DE"), DateTimeStyles.None, out tmp))
             {
                 SetDate = tmp;
                 DateSet = true;

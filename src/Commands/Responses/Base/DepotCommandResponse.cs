@@ -68,8 +68,8 @@ namespace Talrorio.Depot.App.Commands.Responses.Base
                 // last byte.
                 if (dataList.Count > 0 && dataList[dataList.Count - 1] == DepotCommand.ETX)  // entferne ETX am Ende wenn vorhanden
                     dataList.RemoveAt(dataList.Count - 1);
-                // XPort frames end in LF, checksum and CR and may contain null bytes; the serial
-                // link ends in CR, checksum and LF.
+                // Each line ends in its checksum and the line end, as in the request frame: LF CR
+                // on XPort, whose frames may contain null bytes, CR LF on the serial link.
                 if (APP_CONFIG.UseXPORT)
                 {
                     // alle Nullbytes entfernen (XPort)
