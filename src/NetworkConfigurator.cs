@@ -68,8 +68,14 @@ namespace Talrorio.Depot.App
                                             where (bool)managementObject["IPEnabled"] && managementObject["Description"].Equals(description)
                                             select managementObject)
                     {
+                        // The original settings are saved only once until RestorePrevIp, so a second
+                        // SetIP does not save its own temporary ones; a SetNameservers before saves
+                        // the adapter and its DHCP state, but no static address.
+                        bool originalSaved = Properties.Settings.Default.NICDescription.Equals(description)
+                            && (Properties.Settings.Default.DHCPEnabled || Properties.Settings.Default.IPAddress != "");
                         // A failed settings save is only logged, and the new address is applied
                         // anyway.
+                        if (!originalSaved)
                         try
                         {
                             // write current ip settings in app settings
@@ -163,10 +169,16 @@ namespace Talrorio.Depot.App
                                           where (bool)managementObject["IPEnabled"] && managementObject["Description"].Equals(description)
                                           select managementObject)
                     {
-                        // Only DNSServerSearchOrder is saved here, so this can be called
-                        // separately from SetIP and still be restored.
+                        // DNSServerSearchOrder is saved here; without a SetIP before, the adapter and
+                        // its DHCP state are saved too, so RestorePrevIp finds it.
                         try
                         {
+                            if (Properties.Settings.Default.NICDescription.Equals(""))
+                            {
+                                Properties.Settings.Default.DHCPEnabled = (bool)objMO["DHCPEnabled"];
+                                Properties.Settings.Default.NICDescription = description;
+                            }
+
                             //Save current Domain Name Server settings
                             if (objMO["DNSServerSearchOrder"] != null)
                             {
@@ -250,9 +262,9 @@ namespace Talrorio.Depot.App
                                     using (var newGateway = mObject.GetMethodParameters("SetGateways"))
                                     {
                                         newGateway["DefaultIPGateway"] = gateways;
-                                        // One metric is given while several gateways may be
-                                        // restored; the arrays then differ in length.
-                                        newGateway["GatewayCostMetric"] = new int[] { 1 };
+                                        // One cost metric for each restored gateway; the two
+                                        // arrays are paired by index.
+                                        newGateway["GatewayCostMetric"] = gateways.Select(g => 1).ToArray();
                                         mObject.InvokeMethod("SetGateways", newGateway, null);
                                     }
                                 }

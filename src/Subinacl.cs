@@ -53,7 +53,9 @@ namespace Talrorio.Depot.App
                     StartInfo = { FileName = this.exePath, Arguments = parameters, UseShellExecute = false, RedirectStandardOutput = true, CreateNoWindow = true }
                 };
                 process.Start();
-                // Waits without a timeout, so a hanging subinacl blocks the caller.
+                // The redirected output is read to its end, so subinacl never blocks on a full pipe;
+                // then it waits without a timeout, so a hanging subinacl blocks the caller.
+                process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
                 if (new FileInfo(this.errorLog).Length > 0)

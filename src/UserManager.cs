@@ -192,7 +192,7 @@ namespace Talrorio.Depot.App
             switch (action)
             {
                 case "GRANT":
-                    // A repeated grant adds the SID a second time; Remove deletes only the first
+                    // A repeated grant adds the SID a second time; a revoke removes every
                     // occurrence.
                     adminSIDsList.Add(user.GetSID());
 
@@ -206,7 +206,7 @@ namespace Talrorio.Depot.App
                 case "REVOKE":
                 // Any action other than "GRANT" revokes.
                 default:
-                    adminSIDsList.Remove(user.GetSID());
+                    adminSIDsList.RemoveAll(sid => sid == user.GetSID());
 
                     if(!subinacl.Revoke(user.GetCaption()) || !RemoveUserToGroup(user.GetName(), grpNetworkOperator.GetName()))
                     {
