@@ -176,15 +176,19 @@ namespace Talrorio.Depot.Tests
         }
 
         [Test]
-        public void DeleteProtocol_EntirePeriod_ClearsLocalAndCabinetProtocol()
+        public void DeleteProtocol_EntirePeriod_ClearsLocalAndCabinetProtocol_CancelKeepsBoth()
         {
             Connect();
             DepotETHBasic.Instance.SetCode("1", "1234");
             GlobalProtocolSerializer.AddProtocolEntry("lokal");
             using (var form = ShowMainWindow())
             {
-                AnswerDeleteDialog(dialog => Click(dialog, "_btnOk"));
+                AnswerDeleteDialog(dialog => Click(dialog, "_btnCancel"));
                 Find<ProtocolList>(form, "_protocolList").DeleteProtocol(true);
+                CollectionAssert.Contains(DepotETHBasic.Instance.QueryProtocol().Select(e => e.Event), "Code fuer Fach 01 gesetzt");
+
+                AnswerDeleteDialog(dialog => Click(dialog, "_btnOk"));
+                Click(form, "_btnClearProtocol");
 
                 string[] expected = { "Das Gesamte Protokoll für das Gerät wurde gelöscht." };
                 CollectionAssert.AreEqual(expected, ShownEvents(form));

@@ -247,13 +247,19 @@ namespace Talrorio.Depot.UI
         {
             var deleteForm = new DeleteProtocolForm();
             deleteForm.DeleteOptionChosen += RangeSelection_DeleteOptionChosen;
+            DeleteAction? chosenAction = null;
+            deleteForm.DeleteOptionChosen += (deleteAction, chosenDate) => chosenAction = deleteAction;
             // ShowDialog blocks until the dialog closes, so any DeleteOptionChosen handling and
             // list reload finish before the device-side call below.
             deleteForm.ShowDialog();
+            deleteForm.Dispose();
 
-            // This runs whether or not the user picked an option in the dialog.
+            // Only when the user picked an option: the cabinet's protocol is deleted too for the
+            // whole period, or when the caller asks for it.
+            if (chosenAction == null)
+                return;
             var depot = DepotETHBasic.Instance;
-            depot.DeleteAllProtocols(deleteAll);
+            depot.DeleteAllProtocols(deleteAll || chosenAction == DeleteAction.EntirePeriod);
         }
 
         private void RangeSelection_DeleteOptionChosen(DeleteAction deleteAction, DateTime chosenDate)
