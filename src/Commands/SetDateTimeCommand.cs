@@ -30,9 +30,9 @@ namespace Talrorio.Depot.App.Commands
             result.Add(".");
             SetValues(DateToSet.Month, DateToSet.Month.ToString(), result);
             result.Add(".");
-            // The year is reduced to two digits with the "yy" format; like the other parts, its
-            // text goes unpadded to SetValues, which pads it.
-            SetValues(Int32.Parse(DateToSet.ToString("yy")), (DateToSet.Year % 100).ToString(), result);
+            // The year is reduced to two digits; like the other parts, its text goes unpadded to
+            // SetValues, which pads it.
+            SetValues(DateToSet.Year % 100, (DateToSet.Year % 100).ToString(), result);
             result.Add(",");
             SetValues(DateToSet.Hour, DateToSet.Hour.ToString(), result);
             result.Add(":");

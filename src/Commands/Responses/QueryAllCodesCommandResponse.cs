@@ -84,7 +84,7 @@ namespace Talrorio.Depot.App.Commands.Responses
                              boxNrString = sanitizedPin.Substring(0, 2);
                              // If the first two characters are not a number, boxNr stays 11 and
                              // the line fails the boxNr <= 10 check below.
-                             int boxNr = 11;
+                             int boxNr;
                             if (!Int32.TryParse(boxNrString, out boxNr)) boxNr = 11;
                             Console.WriteLine("boxNr: " + boxNr.ToString());
                             // Skips the two-digit box number and ":" and then as many of the six
