@@ -55,7 +55,7 @@ namespace Talrorio.Depot.App
             try
             {
                 s.Connect(dep.Host, dep.Port);
-                Console.WriteLine($"Es wurde eine Verbindung zum Automaten aufgebaut");
+                Console.WriteLine("Es wurde eine Verbindung zum Automaten aufgebaut");
                 return true;
             }
             catch (ArgumentNullException ae)
@@ -84,21 +84,20 @@ namespace Talrorio.Depot.App
             try
             {
                 ClearReceiveBuffer();
-                Commands.RevertToFactorySettingsCommand commandTPC = new Commands.RevertToFactorySettingsCommand();
-                byte[] command = commandTPC.BuiltCommand();
-                string asText = Encoding.Default.GetString(command);
+                Commands.RevertToFactorySettingsCommand revertToFactorySettingsCommand = new Commands.RevertToFactorySettingsCommand();
+                byte[] command = revertToFactorySettingsCommand.BuiltCommand();
                 string response = "";
                 s.Send(command);
                 s.Receive(recieveArray);
                 response += Encoding.ASCII.GetString(recieveArray);
                 response = ExtractContentFromResponse(response);
                 Commands.Responses.RevertToFactorySettingsCommandResponse revertToFactorySettingsCommandResponse = new Commands.Responses.RevertToFactorySettingsCommandResponse(response);
-                Console.WriteLine($"revert: "+revertToFactorySettingsCommandResponse.ToString());
+                Console.WriteLine("revert: "+revertToFactorySettingsCommandResponse.ToString());
                 //set serial Number
                 NameValueCollection appSettings = ConfigurationManager.AppSettings;
                 string serialKey = "serialKey" + FrmMain.activeDeviceNumber.ToString();
                 string result = appSettings[serialKey] ?? "Not Found";
-                Console.WriteLine($"old pcNr: " + result);
+                Console.WriteLine("old pcNr: " + result);
                 // After a factory reset the stored serial number for the active device becomes
                 // "0000".
                 string newSerialNumber = "0000";
@@ -123,7 +122,6 @@ namespace Talrorio.Depot.App
                     ClearReceiveBuffer();
                     Commands.DeleteProtocolCommand deleteProtocolCommand = new Commands.DeleteProtocolCommand();
                     byte[] command = deleteProtocolCommand.BuiltCommand();
-                    string asText = Encoding.Default.GetString(command);
                     // The delete command is only sent when deleteAll is true; otherwise the method
                     // just clears the buffer.
                     if (deleteAll)
@@ -155,7 +153,7 @@ namespace Talrorio.Depot.App
             {
                 s.Shutdown(SocketShutdown.Both);
                 s.Close();
-                Console.WriteLine($"Socket connection ended");
+                Console.WriteLine("Socket connection ended");
             }
             catch (Exception ex)
             {
@@ -201,7 +199,6 @@ namespace Talrorio.Depot.App
             try
             {
                 byte[] command = setDateTime.BuiltCommand();
-                string asText = Encoding.Default.GetString(command);
                 s.Send(command);
                 s.Receive(recieveArray);
                 // The sleep happens after Receive has already returned, so it does not delay the
@@ -282,7 +279,7 @@ namespace Talrorio.Depot.App
                 NameValueCollection appSettings = ConfigurationManager.AppSettings;
                 string serialKey = "serialKey"+FrmMain.activeDeviceNumber.ToString();
                 string result = appSettings[serialKey] ?? "Not Found";
-                Console.WriteLine($"old pcNr: " + result);
+                Console.WriteLine("old pcNr: " + result);
                 //generate new serial Number
                 string newSerialNumber = GenerateRandomSerialNumber();
                 // The new serial number is saved in the configuration before the command is sent,
@@ -292,7 +289,6 @@ namespace Talrorio.Depot.App
                 Commands.SetReadSerialNumberCommand setReadSerialNumberCommand = new Commands.SetReadSerialNumberCommand();
                 setReadSerialNumberCommand.SerialNumberToSet = newSerialNumber;
                 byte[] command = setReadSerialNumberCommand.BuiltCommand();
-                string asText = Encoding.Default.GetString(command);
                 string response = "";
                 s.Send(command);
                 s.Receive(recieveArray);
@@ -399,20 +395,20 @@ namespace Talrorio.Depot.App
 
             response = ExtractContentFromResponse(response);
             Commands.Responses.QueryAllCodesCommandResponse queryAllCodesCommandResponse = new Commands.Responses.QueryAllCodesCommandResponse(response);
-            PinCode[] tmp = queryAllCodesCommandResponse.Codes.ToArray();
-            foreach (PinCode pin in tmp)
+            PinCode[] pinCodes = queryAllCodesCommandResponse.Codes.ToArray();
+            foreach (PinCode pin in pinCodes)
             {
                 Console.WriteLine(pin);
             }
-            foreach (PinCode pin in tmp)
+            foreach (PinCode pin in pinCodes)
             {
                 // PINs arrive as six digits; only the last CodeDigitSize digits are kept, e.g.
                 // "001234" with size 4 becomes "1234".
                 pin.PIN = pin.PIN.Substring(6- APP_CONFIG.CodeDigitSize);
             }
-            PinCodeStorage pinStorage = new PinCodeStorage(tmp.ToList());
-            Console.WriteLine($"Count pins: " + queryAllCodesCommandResponse.Codes.Count);
-            Serialization.GlobalProtocolSerializer.AddProtocolEntry($"Schlüsselautomat wurde ausgelesen");
+            PinCodeStorage pinStorage = new PinCodeStorage(pinCodes.ToList());
+            Console.WriteLine("Count pins: " + queryAllCodesCommandResponse.Codes.Count);
+            Serialization.GlobalProtocolSerializer.AddProtocolEntry("Schlüsselautomat wurde ausgelesen");
             return pinStorage;
 
         }
@@ -430,7 +426,6 @@ namespace Talrorio.Depot.App
             try
             {
                 byte[] command = setCodeCommand.BuiltCommand();
-                string asText = Encoding.Default.GetString(command);
                 string response = "";
                 s.Send(command);
                 byte[] reply = ReceiveAll(true);

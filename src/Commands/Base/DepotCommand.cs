@@ -144,7 +144,7 @@ namespace Talrorio.Depot.App.Commands.Base
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message.ToString(), "Error in GetCommandParamsForDate()", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(ex.Message, "Error in GetCommandParamsForDate()", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 return result;
             }
         }
@@ -243,7 +243,6 @@ namespace Talrorio.Depot.App.Commands.Base
             if (APP_CONFIG.UseXPORT)        result[i++] = CR;   
 
             result[i++] = ETX;
-            var resultAsDisplayString = System.BitConverter.ToString(result);
 
             // Every frame build waits 400 ms on the calling thread before returning.
             Thread.Sleep(400);
