@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Talrorio.Depot.App.Commands.Base;
 using Talrorio.Depot.App.Commands.Responses.Base;
 using System.Runtime.Serialization;
 using Talrorio.Depot.BO;
@@ -62,11 +63,11 @@ namespace Talrorio.Depot.App.Commands.Responses
                 // entries are split out as well.
                 if (APP_CONFIG.UseXPORT)
                 {
-                    parts = this.SanitizedResponse.Split(new string[] { Convert.ToChar(13).ToString(), "XXXXXX" }, StringSplitOptions.RemoveEmptyEntries);
+                    parts = this.SanitizedResponse.Split(new string[] { Convert.ToChar(DepotCommand.CR).ToString(), "XXXXXX" }, StringSplitOptions.RemoveEmptyEntries);
                 }
                 else
                 {
-                    parts = this.SanitizedResponse.Split(new string[] { Convert.ToChar(10).ToString(), "XXXXXX" }, StringSplitOptions.RemoveEmptyEntries);
+                    parts = this.SanitizedResponse.Split(new string[] { Convert.ToChar(DepotCommand.LF).ToString(), "XXXXXX" }, StringSplitOptions.RemoveEmptyEntries);
                 }
                 try
                 {
@@ -113,7 +114,7 @@ namespace Talrorio.Depot.App.Commands.Responses
                 catch (Exception ex)
                 {
                     Console.WriteLine("Exception outOfIndex");
-                    MessageBox.Show(ex.Message.ToString(), "Exception", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(ex.Message, "Exception", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
 
                 // The resulting list is sorted by PIN, not by box number.

@@ -92,7 +92,7 @@ namespace Talrorio.Depot.App.Commands.Responses
                         }
                         catch (Exception ex)
                         {
-                            Console.WriteLine(ex.Message.ToString());
+                            Console.WriteLine(ex.Message);
                         }                        
                     }
                 }
