@@ -20,7 +20,7 @@ namespace Talrorio.Depot.UI
         #region Fields
 
         /// <summary>
-        /// This event is not raised anywhere in the code shown here.
+        /// This event is not raised anywhere.
         /// </summary>
         public event EventHandler<EventArgs> ProtocolDeleted;
 
